@@ -56,12 +56,15 @@ namespace Intuit.Applications.TI.Engine.Metrics.Tests
             return Directory.GetFiles(Configuration.Instance.MetricDataPath, "*.xml");
         }
 
+        private static Payload.Metrics[] Read(string[] files)
+        {
+            return files.Select(f => (Payload.Metrics)SerializeHelper.Deserialize(f, typeof(Payload.Metrics))).ToArray();
+        }
+
         private Payload.Metrics[] Sent()
         {
             string service = Configuration.Instance.DESServiceURL;
-            return Directory.Exists(service)
-                ? Directory.GetFiles(service).Select(f => (Payload.Metrics)SerializeHelper.Deserialize(f, typeof(Payload.Metrics))).ToArray()
-                : new Payload.Metrics[0];
+            return Directory.Exists(service) ? Read(Directory.GetFiles(service)) : new Payload.Metrics[0];
         }
 
         private void AddItems(int count)
@@ -81,17 +84,18 @@ namespace Intuit.Applications.TI.Engine.Metrics.Tests
                 new ImageItem { Page = 7 },
             });
 
-            Payload.Metrics[] files = this.Cached().Select(f => (Payload.Metrics)SerializeHelper.Deserialize(f, typeof(Payload.Metrics))).ToArray();
+            Payload.Metrics[] files = Read(this.Cached());
             Assert.Equal(2, files.Length);
             Assert.All(files, m => Assert.Equal("CAN1", m.CAN));
+            MetricEntry[] entries = files.Select(m => m.MetricEntry.Single()).ToArray();
 
-            MetricEntry review = files.Select(m => m.MetricEntry.Single()).Single(e => e.MetricType == MetricType.ReviewMetric);
+            MetricEntry review = entries.Single(e => e.MetricType == MetricType.ReviewMetric);
             Assert.Equal(new[] { "Name=1040", "Done=true" }, review.Field.Select(f => f.FieldName + "=" + f.FieldValue));
             MetricEntry nested = Assert.Single(review.MetricEntry1);
             Assert.Equal(MetricType.ImageMetric, nested.MetricType);
             Assert.Equal("2", Assert.Single(nested.Field).FieldValue);
 
-            MetricEntry image = files.Select(m => m.MetricEntry.Single()).Single(e => e.MetricType == MetricType.ImageMetric);
+            MetricEntry image = entries.Single(e => e.MetricType == MetricType.ImageMetric);
             Assert.Equal("7", Assert.Single(image.Field).FieldValue);
         }
 
